@@ -206,12 +206,12 @@ namespace SNT_single_and_dual
 
         private void changeFalseTargetStatus(itembutton itb)
         {
-            Color lightRed = Color.FromArgb(80, 0, 0, 255);
+            Color lightBlue = Color.FromArgb(80, 0, 0, 255);
 
             // Each click toggles the item and moves the false target count by one.
             if (itb.itemFound == false)
             {
-                itb.Background = new SolidColorBrush(lightRed);
+                itb.Background = new SolidColorBrush(lightBlue);
                 itb.itemFound = true;
                 markedFalseTargets++;
             }   
@@ -226,12 +226,12 @@ namespace SNT_single_and_dual
 
         private void changeDistractorStatus(itembutton itb)
         {
-            Color lightRed = Color.FromArgb(80, 0, 0, 0);
+            Color lightBlack = Color.FromArgb(80, 0, 0, 0);
 
             // Each click toggles the item and moves the distractor count by one.
             if (itb.itemFound == false)
             {
-                itb.Background = new SolidColorBrush(lightRed);
+                itb.Background = new SolidColorBrush(lightBlack);
                 itb.itemFound = true;
                 markedDistractors++;
             }
