@@ -65,8 +65,7 @@ namespace SNT_single_and_dual
         {
             iTest.Width = 800;
             // Keeps a 4:3 aspect ratio, so an 800 px width gives a canvas height of about 600 px.
-            var h = iTest.Width / 1.3333;
-            cvTest.Height = h;
+            cvTest.Height = iTest.Width / 1.3333;
             // The image path is resolved against the current working directory, so the program
             // must start with the Images folder below that directory.
             iTest.Source = new BitmapImage(new Uri(Environment.CurrentDirectory + imagepath));
