@@ -361,8 +361,6 @@ namespace SNT_single_and_dual
             rightOmissions = 20;
 
             showAnalysis();
-
-            showAnalysis();
         }
     }
 
